@@ -1,0 +1,30 @@
+using UnityEngine;
+using UnityEngine.UI;
+public class Healthbars : MonoBehaviour
+{
+    public Slider Slider;
+    public Color low;
+    public Color high;
+    public Vector3 offset;
+
+    /// <summary>
+    /// The bar is hidden at full health; its colour blends from low to high by the fraction of
+    /// health left.
+    /// </summary>
+    public void SetHealth(int health, int maxHealth)
+    {
+        Slider.gameObject.SetActive(health < maxHealth);
+        // value is set before maxValue, so if health exceeds the previous maximum it is clamped to
+        // that old maximum.
+        Slider.value = health;
+        Slider.maxValue = maxHealth;
+        Slider.fillRect.GetComponentInChildren<Image>().color = Color.Lerp(low, high, Slider.normalizedValue);
+    }
+
+    void Update()
+    {
+        // Converts the parent's world position plus offset to screen space so the bar follows it
+        // on a screen-space canvas.
+        Slider.transform.position = Camera.main.WorldToScreenPoint(transform.parent.position + offset);
+    }
+}
