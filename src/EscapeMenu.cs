@@ -45,8 +45,10 @@ public class EscapeMenu : MonoBehaviour
     public void LoadMenu()
     {
         Debug.Log("Loading menu");
-        // timeScale is restored before loading, since it persists across scene loads.
+        // timeScale and the pause flag are restored before loading, since both persist across
+        // scene loads.
         Time.timeScale = 1f;
+        GameIsPaused = false;
         SceneManager.LoadScene("Menu");
     }
     public void QuitGame()

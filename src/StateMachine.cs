@@ -7,7 +7,7 @@ using UnityEngine;
 public class StateMachine : MonoBehaviour
 {
     [SerializeField] private Animator animatorRanged;
-    private Animator animatorMelee;
+    [SerializeField] private Animator animatorMelee;
     public bool isRanged;
     public bool isMelee = true;
     public bool isAttacking;
