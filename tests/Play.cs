@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -32,9 +33,26 @@ internal static class Play
         }
     }
 
+    // Empty frames until the condition holds; false if it still doesn't after the given frames.
+    public static bool Until(Func<bool> condition, int frames = 1000)
+    {
+        for (int i = 0; i < frames && !condition(); i++)
+        {
+            Host.Feed("");
+        }
+        return condition();
+    }
+
+    // The mouse line that points at a world position.
+    public static string MouseAt(Vector3 position)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(position);
+        return FormattableString.Invariant($"mouse={screen.x},{screen.y}");
+    }
+
     public static T Find<T>(string name = null) where T : Component
     {
-        return Object.FindObjectsOfType<T>().First(c => name == null || c.name == name);
+        return UnityEngine.Object.FindObjectsOfType<T>().First(c => name == null || c.name == name);
     }
 
     public static PlayerCombatDynamic Player => Find<PlayerCombatDynamic>();

@@ -133,18 +133,14 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
-        // The object itself first, then its children depth-first; active objects only.
+        // The object itself first, then its active children depth-first.
         public T GetComponentInChildren<T>()
         {
-            if (!activeInHierarchy)
-            {
-                return default;
-            }
             foreach (T found in components.OfType<T>())
             {
                 return found;
             }
-            foreach (Transform child in transform.children)
+            foreach (Transform child in transform.children.Where(c => c.gameObject.activeSelf))
             {
                 T found = child.gameObject.GetComponentInChildren<T>();
                 if (found != null)
