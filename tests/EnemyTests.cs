@@ -1,19 +1,15 @@
 using System;
 using Pathfinding;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class EnemyTests
 {
     private static PlayerCombatDynamic Player => Play.Player;
 
     private static float DistanceToPlayer(Component enemy) => Vector2.Distance(enemy.transform.position, Player.transform.position);
-
-    // The player shows itself past the east wall's end, then steps back behind the wall.
-    private static void ShowThenHide()
-    {
-        Play.Feed("v=1 wait=31", "h=1 v=0 wait=61", "h=0 wait=5", "h=-1 v=-1 wait=20", "h=0 v=0");
-    }
 
     [Fact]
     public void WandersRoundItsSpawnWhileThePlayerIsAway()
@@ -60,7 +56,7 @@ public class EnemyTests
         Play.Level();
         EnemyAI enemy = Play.Find<EnemyAI>();
         Play.Set(enemy, "attackVariant", steering);
-        ShowThenHide();
+        Play.ShowAndHide();
         float besideWall = 0f;
         Assert.True(Play.Until(() =>
         {
@@ -98,10 +94,111 @@ public class EnemyTests
         Vector2 toPlayer = (Player.transform.position - hitParent.position).normalized;
         Assert.True(Vector2.Dot(toPlayer, hitParent.right) > 0.99f);
 
-        ShowThenHide();
+        Play.ShowAndHide();
         Assert.True(Play.Until(() => Player.currentHealth < Player.maxHealth));
         Assert.Equal(Player.maxHealth - 2, Player.currentHealth);
         Assert.True(Player.isKnocked);
         Assert.True(Vector2.Dot(Player.rb2d.velocity, Player.transform.position - enemy.transform.position) > 0f);
+    }
+
+    // The enemy, lured to the player and left standing while the player hides in smoke, takes one
+    // sword hit.
+    private static Enemy HitStandingEnemy()
+    {
+        Play.Level();
+        Enemy enemy = Play.LureEnemy(1f).GetComponent<Enemy>();
+        Play.Feed("R");
+        Assert.True(Play.Until(() => enemy.rb2d.velocity.magnitude < 0.01f, 400));
+        Play.Feed(Play.MouseAt(enemy.transform.position), "Mouse0");
+        return enemy;
+    }
+
+    [Fact]
+    public void DamageTriggersHurtAndKnocksBackAwayFromTheAttacker()
+    {
+        Enemy enemy = HitStandingEnemy();
+        Assert.Equal(enemy.maxHealth - Player.attackDamage, enemy.currentHealth);
+        Assert.True(enemy.animator.GetCurrentAnimatorStateInfo(0).IsName("Hurt"));
+        Assert.True(Vector2.Dot(enemy.rb2d.velocity, enemy.transform.position - Player.transform.position) > 0f);
+    }
+
+    [Fact]
+    public void HealthBarShowsOnDamageWithItsColourAndFollowsTheEnemyOnScreen()
+    {
+        Enemy enemy = HitStandingEnemy();
+        Slider slider = enemy.Healthbar.Slider;
+        Assert.True(slider.gameObject.activeSelf);
+        Assert.Equal(9f, slider.value);
+        Color expected = Color.Lerp(enemy.Healthbar.low, enemy.Healthbar.high, 0.9f);
+        Assert.Equal(expected.g, slider.fillRect.GetComponent<Image>().color.g, 3);
+        Play.Feed("");
+        Vector3 screen = Camera.main.WorldToScreenPoint(enemy.transform.position + enemy.Healthbar.offset);
+        Assert.Equal(screen.x, slider.transform.position.x, 2);
+        Assert.Equal(screen.y, slider.transform.position.y, 2);
+    }
+
+    [Fact]
+    public void HealthBarIsHiddenAtFullHealth()
+    {
+        Play.Level();
+        Assert.False(Play.Find<Enemy>().Healthbar.Slider.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void DeathStopsTheAIAndCancelsItsRepeatingPathUpdates()
+    {
+        Play.Level();
+        EnemyAI ai = Play.LureEnemy(1.5f);
+        Enemy enemy = ai.GetComponent<Enemy>();
+        enemy.TakeDamage(enemy.maxHealth);
+        Play.Feed("", "");
+        Assert.False(enemy.enabled);
+        Assert.False(ai.enabled);
+        Path path = Play.Get<Path>(ai, "path");
+        Play.Feed("h=1 wait=10", "h=0 wait=40");
+        Assert.True(Play.Get<bool>(ai, "playerInDetection"));
+        Assert.Same(path, Play.Get<Path>(ai, "path"));
+    }
+
+    [Fact]
+    public void BanditSpotsChasesAndFiresAnArrowThatHurtsThePlayerThenRetreats()
+    {
+        Play.Level();
+        BanditEnemyAI bandit = Play.Find<BanditEnemyAI>();
+        Play.Feed("v=1 wait=31", "h=-1 v=0 wait=61", "h=0");
+        Assert.True(Play.Until(() => Object.FindObjectsOfType<EnemyProjectile>().Length > 0));
+        Assert.True(Play.Until(() => Player.currentHealth < Player.maxHealth, 100));
+        Assert.Equal(Player.maxHealth - 1, Player.currentHealth);
+        Assert.True(Player.isKnocked);
+        Assert.True(Play.Until(() => Play.Get<bool>(bandit, "isRetreating"), 100));
+    }
+
+    [Fact]
+    public void BanditStrikesInMeleeWhenClose()
+    {
+        Play.Level();
+        BanditEnemyAI bandit = Play.Find<BanditEnemyAI>();
+        bandit.transform.position = Player.transform.position + new Vector3(-0.5f, 0f, 0f);
+        Assert.True(Play.Until(() => Player.currentHealth < Player.maxHealth, 20));
+        Assert.Equal(Player.maxHealth - 2, Player.currentHealth);
+        Assert.Empty(Object.FindObjectsOfType<EnemyProjectile>());
+    }
+
+    [Fact]
+    public void EnemyArrowHurtsACrateAndStopsAtAWall()
+    {
+        Play.Level();
+        BanditEnemyAI bandit = Play.Find<BanditEnemyAI>();
+        DestructableElement crate = Play.Find<DestructableElement>();
+        foreach (Vector3 start in new[] { new Vector3(-1.5f, -2f, 0f), new Vector3(2f, 1f, 0f) })
+        {
+            GameObject arrow = Object.Instantiate(Play.Get<GameObject>(bandit, "bulletPrefab"), start, Quaternion.identity);
+            arrow.GetComponent<EnemyProjectile>().TakeArrowInfoENEMY(bandit.transform);
+            Assert.True(Play.Until(() => Object.FindObjectsOfType<EnemyProjectile>().Length == 0, 200));
+            Assert.True(arrow.transform.position.x < 4.5f);
+        }
+        Assert.Equal(1, Play.Get<int>(crate, "currentHealth"));
+        Assert.True(crate.GetComponent<Rigidbody2D>().velocity.x > 0f);
+        Assert.Equal(Player.maxHealth, Player.currentHealth);
     }
 }

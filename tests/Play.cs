@@ -43,6 +43,22 @@ internal static class Play
         return condition();
     }
 
+    // The player shows itself to the enemy past the end of the east wall, then steps back behind
+    // the wall.
+    public static void ShowAndHide()
+    {
+        Feed("v=1 wait=31", "h=1 v=0 wait=61", "h=0 wait=5", "h=-1 v=-1 wait=20", "h=0 v=0");
+    }
+
+    // The enemy, lured round the east wall until it is within the distance of the player.
+    public static EnemyAI LureEnemy(float distance)
+    {
+        EnemyAI enemy = Find<EnemyAI>();
+        ShowAndHide();
+        Assert.True(Until(() => Vector2.Distance(enemy.transform.position, Player.transform.position) < distance));
+        return enemy;
+    }
+
     // The mouse line that points at a world position.
     public static string MouseAt(Vector3 position)
     {
