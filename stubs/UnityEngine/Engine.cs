@@ -1,10 +1,10 @@
-// Stand-in for the Unity player itself (UnityEngine): not part of Unity's scripting API, but the few
-// calls the player makes on its own, for the host program: register layers, tags and scenes
-// (SceneManager.AddScene), build prefabs, set a frame's input (Input.SetFrame), run one frame and
-// ask whether the game quit (Application.quitRequested). A frame: FixedUpdate and one physics step
-// (unless timeScale is 0), Update, coroutines and invokes, then destroyed objects go and a requested
-// scene load happens. Messages are called by name, private ones too; an exception in one is logged
-// and the frame goes on, as in Unity.
+// Stand-in for the Unity player itself (UnityEngine): not part of Unity's scripting API, but the
+// few calls the player makes on its own, for the host program: register layers, tags and scenes
+// (SceneManager.AddScene, LoadPending for the first), build prefabs, set a frame's input
+// (Input.SetFrame), run one frame and ask whether the game quit (Application.quitRequested).
+// A frame: FixedUpdate and one physics step (unless timeScale is 0), Update, coroutines and
+// invokes, then destroyed objects go and a requested scene load happens. Messages are called by
+// name, private ones too; an exception in one is logged and the frame goes on, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.Linq;
