@@ -196,9 +196,14 @@ public static class Scenes
         return gameObject;
     }
 
-    // The inspector's part for private [SerializeField] fields.
-    private static void Set(object target, string field, object value)
+    // The inspector's part for private fields, which it shows only when marked [SerializeField].
+    private static void Set(object target, string name, object value)
     {
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+        FieldInfo field = target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+        if (!field.IsDefined(typeof(SerializeField)))
+        {
+            throw new InvalidOperationException(name + " is not serialized, so the inspector can't set it");
+        }
+        field.SetValue(target, value);
     }
 }

@@ -53,7 +53,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) => other is Vector2 v && this == v;
         public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
     public struct Vector3

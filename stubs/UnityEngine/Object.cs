@@ -40,10 +40,10 @@ namespace UnityEngine
             return copy as T;
         }
 
-        // The object goes at the end of the frame, as in Unity.
+        // The game object goes at the end of the frame, as in Unity.
         public static void Destroy(Object obj)
         {
-            Engine.doomed.Add(obj as GameObject ?? ((Component)obj).gameObject);
+            Engine.doomed.Add((GameObject)obj);
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object
@@ -62,10 +62,6 @@ namespace UnityEngine
         public Transform transform;
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
         [NonSerialized] internal bool isTemplate;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name, params Type[] components)
         {
@@ -95,7 +91,6 @@ namespace UnityEngine
             }
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && !destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
