@@ -114,10 +114,7 @@ namespace UnityEngine
                     Send(invocation.owner, invocation.method);
                 }
             }
-            foreach (GameObject gameObject in doomed.ToList())
-            {
-                Remove(gameObject);
-            }
+            doomed.ForEach(Remove);
             doomed.Clear();
             invokes.RemoveAll(i => i.owner.destroyed);
             SceneManager.LoadPending();
@@ -128,12 +125,7 @@ namespace UnityEngine
         // scene is built, since the builder sets fields first, as the inspector does.
         internal static void Load(Action build)
         {
-            foreach (GameObject gameObject in objects.ToList())
-            {
-                gameObject.destroyed = true;
-                gameObject.components.ForEach(c => c.destroyed = true);
-            }
-            objects.Clear();
+            objects.ToList().ForEach(Remove);
             coroutines.Clear();
             invokes.Clear();
             Physics2D.touching.Clear();

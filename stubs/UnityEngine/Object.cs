@@ -112,10 +112,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             Component component = Attach((Component)Activator.CreateInstance(type));
-            if (!Engine.buildingScene)
-            {
-                Engine.Wake(this);
-            }
+            Engine.Wake(this);
             return component;
         }
 

@@ -261,13 +261,14 @@ namespace UnityEngine
             }
             List<Collider2D> colliders = Colliders();
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
+            List<Rigidbody2D> bodies = colliders.Select(c => c.Body).ToList();
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D a = colliders[i];
                     Collider2D b = colliders[j];
-                    if ((a.isTrigger || b.isTrigger) && (a.Body != null || b.Body != null) && a.Body != b.Body && a.Overlaps(b))
+                    if ((a.isTrigger || b.isTrigger) && bodies[i] != bodies[j] && a.Overlaps(b))
                     {
                         now.Add((a, b));
                     }
