@@ -25,8 +25,9 @@ public class BanditController : MonoBehaviour
 
     Rigidbody[] GetClosestEnemies()
     {
-        // Sorting in place each frame reorders the cached array; with n enemies this costs about n
-        // log n distance pairs per frame.
+        // Destroyed enemies leave the cached array. Sorting in place each frame reorders it; with n
+        // enemies this costs about n log n distance pairs per frame.
+        enemies = System.Array.FindAll(enemies, enemy => enemy != null);
         System.Array.Sort(enemies, (enemy1, enemy2) =>
             Vector3.Distance(enemy1.transform.position, player.position)
                 .CompareTo(Vector3.Distance(enemy2.transform.position, player.position))

@@ -43,8 +43,7 @@ public class DestructableElement : MonoBehaviour
     IEnumerator BreakCoroutine()
     {
 
-        // Only a nearly still object loses its collider; a moving one waits one frame and disables
-        // the script with its collider still active.
+        // A nearly still object loses its collider at once; a moving one loses it a frame later.
         if (rb2d.velocity.magnitude < 0.2) 
         { 
             GetComponent<Collider2D>().enabled = false;
@@ -53,6 +52,7 @@ public class DestructableElement : MonoBehaviour
         else
         {
             yield return null;
+            GetComponent<Collider2D>().enabled = false;
         }
         this.enabled = false;
     }

@@ -52,8 +52,7 @@ public class Enemy : MonoBehaviour
     {
         animator.SetBool("IsDead", true);
 
-        // A slow enemy loses its collider at once; a moving one waits a frame and keeps its
-        // collider.
+        // A slow enemy loses its collider at once; a moving one loses it a frame later.
         if (rb2d.velocity.magnitude < 0.25)
         {
             gameObject.GetComponent<Collider2D>().enabled = false;
@@ -62,6 +61,7 @@ public class Enemy : MonoBehaviour
         else
         {
             yield return 2;
+            gameObject.GetComponent<Collider2D>().enabled = false;
         }
 
         enabled = false;

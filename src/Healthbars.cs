@@ -14,10 +14,8 @@ public class Healthbars : MonoBehaviour
     public void SetHealth(int health, int maxHealth)
     {
         Slider.gameObject.SetActive(health < maxHealth);
-        // value is set before maxValue, so if health exceeds the previous maximum it is clamped to
-        // that old maximum.
-        Slider.value = health;
         Slider.maxValue = maxHealth;
+        Slider.value = health;
         Slider.fillRect.GetComponentInChildren<Image>().color = Color.Lerp(low, high, Slider.normalizedValue);
     }
 

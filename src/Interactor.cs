@@ -39,16 +39,16 @@ public class Interactor : MonoBehaviour
         else { return false; }
     }
     /// <summary>
-    /// The ray uses only the Player mask, so it returns true when no player-layer collider lies on
-    /// the line between the two points.
+    /// The ray uses only the Player mask, so it returns true when no player-layer collider but the
+    /// target's own lies on the line between the two points.
     /// </summary>
     public bool CheckLOS(Transform origin, Transform target, LayerMask colliderLayerMask)
     {
         Vector2 direction = (target.position - origin.position).normalized;
         float distance = Vector2.Distance(origin.position, target.position);
         RaycastHit2D hit = Physics2D.Raycast(origin.position, direction, distance, colliderLayerMask);
-        // A hit on any collider in the mask, including the target itself, counts as blocked.
-        if (hit.collider != null) //check wwhats in the collider mask, is it the player or not.
+        // A hit on any collider in the mask but the target's own counts as blocked.
+        if (hit.collider != null && hit.collider.transform != target) //check wwhats in the collider mask, is it the player or not.
         {
             return false;
         }

@@ -23,8 +23,9 @@ public class InteractorFuncs : MonoBehaviour
         Vector2 direction = (target.position - origin.position).normalized;
         float distance = Vector2.Distance(origin.position, target.position);
         RaycastHit2D hit = Physics2D.Raycast(origin.position, direction, distance, colliderLayerMask);
-        // A null collider means the ray met nothing in the mask over the full distance.
-        if (hit.collider != null) //check wwhats in the collider mask, is it the player or not.
+        // A null collider, or the target's own, means the ray met nothing else in the mask over the
+        // full distance.
+        if (hit.collider != null && hit.collider.transform != target) //check wwhats in the collider mask, is it the player or not.
         {
             return false;
         }

@@ -205,14 +205,14 @@ public class PlayerCombatDynamic : MonoBehaviour
     /// </summary>
     IEnumerator Dash() //dash code
     {
-        if (weaponAnim.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack")) // check if attacking
+        if (weaponAnim != null && weaponAnim.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack")) // check if attacking
         {
             canDash = true;
             StopCoroutine(Dash());
         }
         else
         {
-            if (weaponAnimRanged.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack")) // check if attacking
+            if (weaponAnimRanged != null && weaponAnimRanged.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack")) // check if attacking
             {
                 canDash = true;
                 StopCoroutine(Dash());
@@ -462,14 +462,14 @@ public class PlayerCombatDynamic : MonoBehaviour
     /// </summary>
     IEnumerator SmokeBomb()
     {
-        if (weaponAnim.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack")) // check if attacking
+        if (weaponAnim != null && weaponAnim.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack")) // check if attacking
         {
             canSmoke = true;
             StopCoroutine(Dash());
         }
         else
         {
-            if (weaponAnimRanged.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack")) // check if attacking
+            if (weaponAnimRanged != null && weaponAnimRanged.GetCurrentAnimatorStateInfo(0).IsName("Corvo_Attack")) // check if attacking
             {
                 canSmoke = true;
                 StopCoroutine(Dash());
@@ -569,8 +569,7 @@ public class PlayerCombatDynamic : MonoBehaviour
     {
         animator.SetBool("IsDead", true);
 
-        // The collider is turned off only if the body is nearly still; otherwise one frame passes
-        // and the script is disabled with the collider left on.
+        // The collider is turned off at once if the body is nearly still, otherwise a frame later.
         if (rb2d.velocity.magnitude < 0.25) 
         {
             GetComponent<Collider2D>().enabled = false;
@@ -578,6 +577,7 @@ public class PlayerCombatDynamic : MonoBehaviour
         }
         else {
             yield return null;
+            GetComponent<Collider2D>().enabled = false;
             
         }
         this.enabled = false; //all codes above are disabled

@@ -55,7 +55,7 @@ public class SmokeScreen : MonoBehaviour
     private void OnDrawGizmosSelected()
         {
             //Assignment of Enemy missing exception, when no game os running.
-            if (transform == null)
+            if (bombTransform == null)
             {
                 return;
             }

@@ -86,6 +86,13 @@ public class CombatTests
         Play.Feed("wait=25", "Mouse0");
         Assert.False(crate.enabled);
         Assert.False(crate.GetComponent<Collider2D>().enabled);
+        // Broken while still moving from a push, it loses its collider all the same.
+        Play.Level();
+        crate = Play.Find<DestructableElement>();
+        crate.TakeKnockBack(Player.arrowKnockForce, Player.transform);
+        crate.TakeDamage(crate.maxHealth);
+        Play.Feed("", "");
+        Assert.False(crate.GetComponent<Collider2D>().enabled);
     }
 
     [Fact]
@@ -98,6 +105,12 @@ public class CombatTests
         Assert.True(Player.currentHealth <= 0);
         Play.Feed("Alpha2");
         Assert.False(Player.weaponRanged.activeSelf);
+        // Killed in the stab's lunge, it loses its collider all the same.
+        Play.Level();
+        Play.Feed("h=1", "Mouse1");
+        Player.TakeDamagePLAYER(Player.maxHealth);
+        Play.Feed("", "");
+        Assert.False(Player.GetComponent<Collider2D>().enabled);
     }
 
     [Fact]

@@ -142,6 +142,12 @@ public class EnemyTests
     {
         Play.Level();
         Assert.False(Play.Find<Enemy>().Healthbar.Slider.gameObject.activeSelf);
+        // A first update below full health, before the enemy's Start, shows that health.
+        Play.Menu();
+        Play.Feed("click=PlayGame");
+        Healthbars healthbar = Play.Find<Enemy>().Healthbar;
+        healthbar.SetHealth(5, 10);
+        Assert.Equal(5f, healthbar.Slider.value);
     }
 
     [Fact]
@@ -154,6 +160,7 @@ public class EnemyTests
         Play.Feed("", "");
         Assert.False(enemy.enabled);
         Assert.False(ai.enabled);
+        Assert.False(enemy.GetComponent<Collider2D>().enabled);
         Path path = Play.Get<Path>(ai, "path");
         Play.Feed("h=1 wait=10", "h=0 wait=40");
         Assert.True(Play.Get<bool>(ai, "playerInDetection"));

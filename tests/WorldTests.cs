@@ -14,6 +14,10 @@ public class WorldTests
         Play.Level();
         Play.Feed("v=1 wait=19", "v=0", "F");
         Assert.Equal("Level 2", Scene);
+        // From above the door, the line to the player's centre ends in its own body collider.
+        Play.Level();
+        Play.Feed("v=1 wait=49", "v=0", "F");
+        Assert.Equal("Level 2", Scene);
     }
 
     [Fact]
@@ -79,6 +83,11 @@ public class WorldTests
             Assert.Equal(5f, rider.velocity.magnitude, 3);
             Assert.Equal(1f, Vector2.Dot(rider.velocity.normalized, (player - rider.transform.position).normalized), 3);
         }
-        Assert.Equal(-8f, riders.Single(r => r.velocity.magnitude == 0f).transform.position.y);
+        Rigidbody farthest = riders.Single(r => r.velocity.magnitude == 0f);
+        Assert.Equal(-8f, farthest.transform.position.y);
+        // A destroyed rider gives up its place to the next nearest.
+        Object.Destroy(moving[0].gameObject);
+        Play.Feed("", "");
+        Assert.Equal(5f, farthest.velocity.magnitude, 3);
     }
 }

@@ -51,6 +51,16 @@ namespace UnityEngine
             return Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToArray();
         }
 
+        // A destroyed object equals null, as in Unity.
+        public static bool operator ==(Object a, Object b)
+        {
+            bool aGone = ReferenceEquals(a, null) || a.destroyed;
+            bool bGone = ReferenceEquals(b, null) || b.destroyed;
+            return aGone || bGone ? aGone && bGone : ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b) => !(a == b);
+
         public override string ToString() => name;
     }
 
