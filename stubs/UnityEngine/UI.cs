@@ -1,5 +1,5 @@
 // Stand-in for Unity's UI (UnityEngine.UI): Slider and Image. Nothing is drawn; the slider keeps its
-// value clamped to minValue (0) and maxValue (1) by default, as Unity's does.
+// value clamped to 0 and maxValue (1 by default), as Unity's does with its default minValue.
 using System;
 
 namespace UnityEngine.UI
@@ -7,19 +7,8 @@ namespace UnityEngine.UI
     public class Slider : MonoBehaviour
     {
         public RectTransform fillRect;
-        private float min;
         private float max = 1f;
         private float current;
-
-        public float minValue
-        {
-            get { return min; }
-            set
-            {
-                min = value;
-                this.value = current;
-            }
-        }
 
         public float maxValue
         {
@@ -34,10 +23,10 @@ namespace UnityEngine.UI
         public float value
         {
             get { return current; }
-            set { current = Math.Clamp(value, min, Math.Max(min, max)); }
+            set { current = Math.Clamp(value, 0f, Math.Max(0f, max)); }
         }
 
-        public float normalizedValue => max == min ? 0f : (current - min) / (max - min);
+        public float normalizedValue => max == 0f ? 0f : current / max;
     }
 
     public class Image : MonoBehaviour
