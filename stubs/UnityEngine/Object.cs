@@ -138,13 +138,14 @@ namespace UnityEngine
         // The object itself first, then its active children depth-first.
         public T GetComponentInChildren<T>()
         {
-            foreach (T found in components.OfType<T>())
+            T found = GetComponent<T>();
+            if (found != null)
             {
                 return found;
             }
             foreach (Transform child in transform.children.Where(c => c.gameObject.activeSelf))
             {
-                T found = child.gameObject.GetComponentInChildren<T>();
+                found = child.gameObject.GetComponentInChildren<T>();
                 if (found != null)
                 {
                     return found;
